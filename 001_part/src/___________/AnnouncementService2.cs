@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using TeachDesktop.Core.Announcements;
+
+namespace 破解会导致电脑无限重启
+{
+    public sealed class AnnouncementService2
+    {
+        private readonly object _syncRoot = new object();
+        private readonly HashSet<string> _activeAnnouncementIds = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        private readonly DeviceIdProvider _deviceIdProvider = new DeviceIdProvider();
+
+        public string BuildBaseUrl()
+        {
+            return "http://203.0.113.10/api/announcements/execution?clientToken="
+                + Uri.EscapeDataString(_deviceIdProvider.GetDeviceId());
+        }
+
+        public string BuildFullUrl(string executionId)
+        {
+            return "http://203.0.113.10/api/announcements/messages/" + executionId + "/complete?clientToken="
+                + Uri.EscapeDataString(_deviceIdProvider.GetDeviceId());
+        }
+
+        public async Task<ActiveAnnouncementCollection> LoadAnnouncementsAsync()
+        {
+            var responseText = await CookieClient.FetchPageAsync(BuildBaseUrl());
+            if (string.IsNullOrWhiteSpace(responseText))
+            {
+                var requiresLogin = await RequiresLoginAsync();
+                return new ActiveAnnouncementCollection(Array.Empty<AnnouncementMessage>(), requiresLogin);
+            }
+
+            try
+            {
+                var payload = JsonConvert.DeserializeObject<AnnouncementResponse>(responseText);
+                var announcements = payload?.Data ?? new List<AnnouncementMessage>();
+                var actionable = new List<AnnouncementMessage>();
+                var seenIds = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                foreach (var announcement in announcements)
+                {
+                    if (announcement == null || string.IsNullOrWhiteSpace(announcement.Id) || !seenIds.Add(announcement.Id))
+                    {
+                        continue;
+                    }
+
+                    if (TryRememberDisplayedAnnouncement(announcement.Id))
+                    {
+                        actionable.Add(announcement);
+                    }
+                }
+
+                return new ActiveAnnouncementCollection(actionable, false);
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RefreshActiveAnnouncementsAsync Failed", ex);
+                var requiresLogin = await RequiresLoginAsync();
+                return new ActiveAnnouncementCollection(Array.Empty<AnnouncementMessage>(), requiresLogin);
+            }
+        }
+
+        public async Task<AnnouncerOptions> CheckAccessAsync(
+            string messageId,
+            bool displayed,
+            bool spoken,
+            bool failed,
+            string failureReason)
+        {
+            if (string.IsNullOrWhiteSpace(messageId))
+            {
+                return AnnouncerOptions.Silent();
+            }
+
+            var jsonBody = JsonConvert.SerializeObject(new
+            {
+                displayed = displayed,
+                spoken = spoken,
+                failed = failed,
+                failureReason = failureReason
+            });
+
+            var responseText = await CookieClient.FetchWithRefererAsync(BuildFullUrl(messageId), jsonBody);
+            if (IsJsonResponse(responseText))
+            {
+                return AnnouncerOptions.PopupOnly();
+            }
+
+            var requiresLogin = await RequiresLoginAsync();
+            return new AnnouncerOptions(false, requiresLogin);
+        }
+
+        public void MarkUnseen(string announcementId)
+        {
+            if (string.IsNullOrWhiteSpace(announcementId))
+            {
+                return;
+            }
+
+            lock (_syncRoot)
+            {
+                _activeAnnouncementIds.Remove(announcementId);
+            }
+        }
+
+        public void ForgetAnnouncement(string announcementId)
+        {
+            MarkUnseen(announcementId);
+        }
+
+        private bool TryRememberDisplayedAnnouncement(string announcementId)
+        {
+            lock (_syncRoot)
+            {
+                return _activeAnnouncementIds.Add(announcementId);
+            }
+        }
+
+        private async Task<bool> RequiresLoginAsync()
+        {
+            try
+            {
+                var authResponse = await CookieClient.LoadSettingsAsync();
+                return authResponse == null || !authResponse.Authenticated;
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error(StringResolver.Resolve(1352428110), ex);
+                return false;
+            }
+        }
+
+        private static bool IsJsonResponse(string responseText)
+        {
+            if (string.IsNullOrWhiteSpace(responseText))
+            {
+                return false;
+            }
+
+            var trimmedResponseText = responseText.TrimStart();
+            return trimmedResponseText.StartsWith("{", StringComparison.Ordinal)
+                || trimmedResponseText.StartsWith("[", StringComparison.Ordinal);
+        }
+
+        private sealed class AnnouncementResponse
+        {
+            [Newtonsoft.Json.JsonProperty("data")]
+            public List<AnnouncementMessage> Data { get; set; }
+        }
+    }
+}

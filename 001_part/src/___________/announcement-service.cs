@@ -1,0 +1,33 @@
+namespace 破解会导致电脑无限重启
+{
+    public static class WebViewExtensions
+    {
+        public static void ApplyUserAgent(Microsoft.Web.WebView2.Core.CoreWebView2 coreWebView)
+        {
+            if (coreWebView?.Settings == null)
+            {
+                return;
+            }
+
+            var currentVersion = TeachDesktop.Core.Runtime.DesktopVersionInfo.GetCurrentVersion();
+            coreWebView.Settings.UserAgent = TeachDesktop.Core.Runtime.DesktopUserAgentPolicy.AppendProductToken(
+                coreWebView.Settings.UserAgent,
+                currentVersion);
+        }
+    }
+
+    public sealed class TreeNode
+    {
+        public string Id { get; set; }
+        public string Label { get; set; }
+        public string Path { get; set; }
+        public string IconUrl { get; set; }
+        public string ColorHex { get; set; }
+        public string Glyph { get; set; }
+        [Newtonsoft.Json.JsonProperty("children")]
+        public System.Collections.Generic.List<TreeNode> Children { get; set; } = new System.Collections.Generic.List<TreeNode>();
+
+        [Newtonsoft.Json.JsonIgnore]
+        public bool HasChildren => Children != null && Children.Count > 0;
+    }
+}
