@@ -37,10 +37,10 @@ namespace TeachDesktop.Core.Runtime
 
             var normalized = value.Trim().ToUpperInvariant();
             var compact = new string(normalized.Where(char.IsLetterOrDigit).ToArray());
-            // Drops values with fewer than 4 letters or digits, and values made only of 0 or only
-            // of F.
+            // Drops values with fewer than 4 letters or digits, known placeholders in any case or
+            // punctuation, and values made only of 0 or only of F.
             if (compact.Length < 4
-                || KnownPlaceholderValues.Contains(compact)
+                || KnownPlaceholderValues.Any(x => new string(x.ToUpperInvariant().Where(char.IsLetterOrDigit).ToArray()) == compact)
                 || compact.All(x => x == '0')
                 || compact.All(x => x == 'F'))
             {

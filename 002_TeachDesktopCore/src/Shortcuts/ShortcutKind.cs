@@ -1,0 +1,9 @@
+namespace TeachDesktop.Core.Shortcuts
+{
+    public enum ShortcutKind
+    {
+        App,
+        Web,
+        ExternalUrl
+    }
+}

@@ -1,0 +1,8 @@
+namespace TeachDesktop.Core.Shortcuts
+{
+    public enum ShortcutTargetType
+    {
+        External,
+        Embedded
+    }
+}
