@@ -169,7 +169,7 @@ namespace 破解会导致电脑无限重启 {
 
 namespace 破解会导致电脑无限重启
 {
-    internal sealed class SettingsDocument
+    public sealed class SettingsDocument
     {
         private string platformOrigin;
         private bool announcerEnabled;
@@ -215,6 +215,21 @@ namespace 破解会导致电脑无限重启
             // A blank or whitespace origin is replaced by the default origin, so the settings
             // always carry a non-empty origin.
             return new global::TeachDesktop.Core.Settings.DesktopSettings((string.IsNullOrWhiteSpace(PlatformOrigin) ? StringResolver.Resolve(1352425075) : PlatformOrigin), (System.Collections.Generic.IReadOnlyList<TeachDesktop.Core.Shortcuts.ShortcutDefinition>)list, this.AnnouncerEnabled);
+        }
+
+        /// <summary>
+        /// Reads the settings file; when there is none, the defaults are written to it once.
+        /// </summary>
+        public static global::TeachDesktop.Core.Settings.DesktopSettings Load(string path)
+        {
+            if (System.IO.File.Exists(path))
+            {
+                return global::Newtonsoft.Json.JsonConvert.DeserializeObject<SettingsDocument>(System.IO.File.ReadAllText(path)).ToSettings();
+            }
+
+            global::TeachDesktop.Core.Settings.DesktopSettings defaults = new SettingsDocument().ToSettings();
+            System.IO.File.WriteAllText(path, global::Newtonsoft.Json.JsonConvert.SerializeObject(FromSettings(defaults), global::Newtonsoft.Json.Formatting.Indented));
+            return defaults;
         }
 
         public static SettingsDocument FromSettings(TeachDesktop.Core.Settings.DesktopSettings settings)

@@ -12,15 +12,19 @@ namespace 破解会导致电脑无限重启
         private readonly HashSet<string> _activeAnnouncementIds = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private readonly DeviceIdProvider _deviceIdProvider = new DeviceIdProvider();
 
+        // The server's origin comes from app settings, with the built-in address used when the
+        // key is missing.
+        internal static readonly string ServerOrigin = System.Configuration.ConfigurationManager.AppSettings["AnnouncementServerOrigin"] ?? "http://203.0.113.10";
+
         public string BuildBaseUrl()
         {
-            return "http://203.0.113.10/api/announcements/execution?clientToken="
+            return ServerOrigin + "/api/announcements/execution?clientToken="
                 + Uri.EscapeDataString(_deviceIdProvider.GetDeviceId());
         }
 
         public string BuildFullUrl(string executionId)
         {
-            return "http://203.0.113.10/api/announcements/messages/" + executionId + "/complete?clientToken="
+            return ServerOrigin + "/api/announcements/messages/" + executionId + "/complete?clientToken="
                 + Uri.EscapeDataString(_deviceIdProvider.GetDeviceId());
         }
 
@@ -30,14 +34,14 @@ namespace 破解会导致电脑无限重启
             if (string.IsNullOrWhiteSpace(responseText))
             {
                 var requiresLogin = await RequiresLoginAsync();
-                return new ActiveAnnouncementCollection(Array.Empty<AnnouncementMessage>(), requiresLogin);
+                return new ActiveAnnouncementCollection(Array.Empty<AnnouncementItem>(), requiresLogin);
             }
 
             try
             {
                 var payload = JsonConvert.DeserializeObject<AnnouncementResponse>(responseText);
-                var announcements = payload?.Data ?? new List<AnnouncementMessage>();
-                var actionable = new List<AnnouncementMessage>();
+                var announcements = payload?.Data ?? new List<AnnouncementItem>();
+                var actionable = new List<AnnouncementItem>();
                 var seenIds = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 foreach (var announcement in announcements)
                 {
@@ -58,7 +62,7 @@ namespace 破解会导致电脑无限重启
             {
                 AppLog.Error("RefreshActiveAnnouncementsAsync Failed", ex);
                 var requiresLogin = await RequiresLoginAsync();
-                return new ActiveAnnouncementCollection(Array.Empty<AnnouncementMessage>(), requiresLogin);
+                return new ActiveAnnouncementCollection(Array.Empty<AnnouncementItem>(), requiresLogin);
             }
         }
 
@@ -147,7 +151,7 @@ namespace 破解会导致电脑无限重启
         private sealed class AnnouncementResponse
         {
             [Newtonsoft.Json.JsonProperty("data")]
-            public List<AnnouncementMessage> Data { get; set; }
+            public List<AnnouncementItem> Data { get; set; }
         }
     }
 }

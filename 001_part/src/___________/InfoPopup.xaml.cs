@@ -152,7 +152,7 @@ namespace 破解会导致电脑无限重启
             // activation.
             Topmost = false;
             Hide();
-            if (System.Windows.Application.Current?.MainWindow is MainWindow mainWindow && mainWindow.IsVisible)
+            if (System.Windows.Application.Current?.MainWindow is RadialLauncherWindow mainWindow && mainWindow.IsVisible)
             {
                 mainWindow.Activate();
             }

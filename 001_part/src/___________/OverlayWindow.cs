@@ -247,7 +247,7 @@ namespace 破解会导致电脑无限重启
             Hide();
             // Focus returns only when the main window is of that type and visible. Otherwise the
             // overlay just hides.
-            dje_zWBE4YNPSF6BJABSU44GJYESDD4GQ_ejd gameWindow = System.Windows.Application.Current?.MainWindow as dje_zWBE4YNPSF6BJABSU44GJYESDD4GQ_ejd;
+            RadialLauncherWindow gameWindow = System.Windows.Application.Current?.MainWindow as RadialLauncherWindow;
             if (gameWindow != null && gameWindow.IsVisible)
             {
                 gameWindow.Activate();

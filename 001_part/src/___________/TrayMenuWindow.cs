@@ -11,22 +11,22 @@ namespace 破解会导致电脑无限重启
 {
     public sealed partial class TrayMenuWindow : Window, System.ComponentModel.INotifyPropertyChanged
     {
-        private readonly AppBootstrap bootstrap;
-        private readonly UserSession user;
+        private readonly LauncherApplication bootstrap;
+        private readonly UserAccount user;
         private readonly StartupSettings startupSettings = new StartupSettings();
-        private readonly LauncherPreferences launcherPreferences = new LauncherPreferences();
+        private readonly LauncherSettings launcherPreferences = new LauncherSettings();
         private bool isStartupEnabled;
         private bool isHideLauncherOnStartupEnabled;
         private bool isClosing;
 
-        public TrayMenuWindow(AppBootstrap bootstrap)
+        public TrayMenuWindow(LauncherApplication bootstrap)
         {
             this.bootstrap = bootstrap;
-            user = new SessionStore().LoadUser();
+            user = new AccountService().jh();
             // Both options are read before DataContext is set, so the first binding pass shows the
             // stored values.
-            isStartupEnabled = startupSettings.aez();
-            isHideLauncherOnStartupEnabled = launcherPreferences.LoadHideOnStartup();
+            isStartupEnabled = startupSettings.th();
+            isHideLauncherOnStartupEnabled = launcherPreferences.zl();
             InitializeComponent();
             DataContext = this;
             Deactivated += OnWindowDeactivated;
@@ -34,7 +34,7 @@ namespace 破解会导致电脑无限重启
 
         public BitmapSource HeaderIcon
         {
-            get { return AppIcons.GetBannerImage(); }
+            get { return IconProvider.ahn(); }
         }
 
         public string UserDisplayName
@@ -157,19 +157,19 @@ namespace 破解会导致电脑无限重启
         private void OnFirstMenuButtonClick(object sender, RoutedEventArgs e)
         {
             CloseMenu();
-            bootstrap.le();
+            bootstrap.ajf();
         }
 
         private void OnSecondMenuButtonClick(object sender, RoutedEventArgs e)
         {
             CloseMenu();
-            bootstrap.lf();
+            bootstrap.ajg();
         }
 
         private void OnThirdMenuButtonClick(object sender, RoutedEventArgs e)
         {
             CloseMenu();
-            bootstrap.lj();
+            bootstrap.ajl();
         }
 
         private void OnStartupOptionChanged(object sender, RoutedEventArgs e)
@@ -177,7 +177,7 @@ namespace 破解会导致电脑无限重启
             try
             {
                 bool isEnabled = IsStartupEnabled;
-                startupSettings.afa(isEnabled);
+                startupSettings.ti(isEnabled);
                 AppLog.Info("开机自动启动已经修改。IsEnabled：" + isEnabled);
             }
             catch (Exception ex)
@@ -186,7 +186,7 @@ namespace 破解会导致电脑无限重启
                 System.Windows.MessageBox.Show("修改开机自动启动设置失败，请稍后重试。", "拨客", MessageBoxButton.OK, MessageBoxImage.Warning);
                 // Reloads the stored value after a failed write, so the checkbox shows the real
                 // setting again.
-                IsStartupEnabled = startupSettings.aez();
+                IsStartupEnabled = startupSettings.th();
             }
         }
 
@@ -195,7 +195,7 @@ namespace 破解会导致电脑无限重启
             try
             {
                 bool isEnabled = IsHideLauncherOnStartupEnabled;
-                launcherPreferences.SaveHideOnStartup(isEnabled);
+                launcherPreferences.zm(isEnabled);
                 AppLog.Info("启用自动运行拨客时隐藏主窗口已经修改。IsEnabled：" + isEnabled);
             }
             catch (Exception ex)
@@ -204,14 +204,14 @@ namespace 破解会导致电脑无限重启
                 System.Windows.MessageBox.Show("保存设置失败，请稍后重试。", "拨客", MessageBoxButton.OK, MessageBoxImage.Warning);
                 // Restores the saved preference so the checkbox does not show a value that was
                 // never stored.
-                IsHideLauncherOnStartupEnabled = launcherPreferences.LoadHideOnStartup();
+                IsHideLauncherOnStartupEnabled = launcherPreferences.zl();
             }
         }
 
         private void OnBottomMenuButtonClick(object sender, RoutedEventArgs e)
         {
             CloseMenu();
-            bootstrap.li();
+            bootstrap.ajk();
         }
 
         /// <summary>

@@ -115,7 +115,7 @@ namespace 破解会导致电脑无限重启
                 WebView.CoreWebView2.Settings.AreDevToolsEnabled = true;
                 WebView.CoreWebView2.Settings.IsStatusBarEnabled = false;
                 WebView.CoreWebView2.Settings.IsZoomControlEnabled = true;
-                WebViewSetup.pr(WebView.CoreWebView2);
+                WebViewExtensions.ApplyUserAgent(WebView.CoreWebView2);
                 // Set only after the settings and setup are applied, so ShowPage will not navigate
                 // a half-configured view.
                 webViewReady = true;

@@ -1,0 +1,12 @@
+using 破解会导致电脑无限重启;
+
+public sealed class AccountService
+{
+    /// <summary>
+    /// The account as the server last reported it; null before any answer.
+    /// </summary>
+    public UserAccount jh()
+    {
+        return CookieClient.LastAccount;
+    }
+}

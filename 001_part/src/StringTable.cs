@@ -1,0 +1,13 @@
+using System.Globalization;
+
+/// <summary>
+/// Stand-in for the program's string table. The strings behind the ids are not part of this
+/// source, so each id gives a placeholder made of its digits.
+/// </summary>
+public static class StringTable
+{
+    public static string aeb(int id)
+    {
+        return id.ToString(CultureInfo.InvariantCulture);
+    }
+}

@@ -1,0 +1,13 @@
+namespace 破解会导致电脑无限重启
+{
+    /// <summary>
+    /// The string table under the name these files use; it forwards to the StringTable stand-in.
+    /// </summary>
+    public static class StringResolver
+    {
+        public static string Resolve(int id)
+        {
+            return StringTable.aeb(id);
+        }
+    }
+}
