@@ -2,8 +2,11 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
+using System.Speech.Synthesis;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using System.Windows.Threading;
+using TeachDesktop.Core.Announcements;
 using TeachDesktop.Core.Layout;
 using TeachDesktop.Core.Runtime;
 using TeachDesktop.Core.Settings;
@@ -11,7 +14,8 @@ using TeachDesktop.Core.Shortcuts;
 using 破解会导致电脑无限重启;
 
 /// <summary>
-/// The program: the launcher window, the tray icon with its popup and the web window.
+/// The program: the launcher window, the tray icon with its popup, the web window and the
+/// announcements polled from the server.
 /// </summary>
 public sealed class LauncherApplication
 {
@@ -24,6 +28,10 @@ public sealed class LauncherApplication
     private readonly RadialLauncherWindow launcherWindow;
 
     private readonly NotifyIcon trayIcon;
+
+    private readonly AnnouncementService2 announcementService = new AnnouncementService2();
+
+    private readonly DispatcherTimer pollTimer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(1) };
 
     private WebHostWindow webHostWindow;
 
@@ -49,6 +57,12 @@ public sealed class LauncherApplication
         trayIcon = new NotifyIcon { Icon = CreateTrayIcon(), Visible = true };
         trayIcon.Click += (sender, e) => new LauncherPopup(this).PositionNearCursor();
         CookieClient.LoadSettingsAsync().ContinueWith(task => Logger.nk("Loading the account failed.", task.Exception), TaskContinuationOptions.OnlyOnFaulted);
+        if (settings.AnnouncerEnabled)
+        {
+            pollTimer.Tick += async (sender, e) => await PollAnnouncementsAsync();
+            pollTimer.Start();
+            _ = PollAnnouncementsAsync();
+        }
     }
 
     [STAThread]
@@ -99,6 +113,7 @@ public sealed class LauncherApplication
     /// </summary>
     public void ajk()
     {
+        pollTimer.Stop();
         webHostWindow?.CloseForExit();
         toastWindow?.ForceClose();
         scrollToast?.ForceClose();
@@ -173,5 +188,104 @@ public sealed class LauncherApplication
     private InfoPopup GetInfoPopup()
     {
         return infoPopup ?? (infoPopup = new InfoPopup());
+    }
+
+    /// <summary>
+    /// A failed poll is logged, and the timer polls again.
+    /// </summary>
+    private async Task PollAnnouncementsAsync()
+    {
+        try
+        {
+            var collection = await announcementService.LoadAnnouncementsAsync();
+            if (collection.RequiresLogin)
+            {
+                Logger.nj("Announcements need a signed-in account.");
+            }
+
+            foreach (var item in collection.Items)
+            {
+                await AnnounceAsync(item);
+            }
+        }
+        catch (Exception ex)
+        {
+            Logger.nk("Polling announcements failed.", ex);
+        }
+    }
+
+    /// <summary>
+    /// Shows and speaks one announcement, then reports it. Where the answer does not allow the
+    /// popup, the announcement is forgotten so that the next poll brings it again.
+    /// </summary>
+    private async Task AnnounceAsync(AnnouncementItem item)
+    {
+        var displayed = false;
+        var spoken = false;
+        string failureReason = null;
+        try
+        {
+            if (item.ShouldPopup)
+            {
+                ShowAnnouncement(item);
+                displayed = true;
+            }
+
+            if (item.ShouldSpeak)
+            {
+                var text = string.IsNullOrWhiteSpace(item.SpeakText) ? item.Text : item.SpeakText;
+                await Task.Run(() => Speak(text, item.VoiceRepeatCount));
+                spoken = true;
+            }
+        }
+        catch (Exception ex)
+        {
+            failureReason = ex.Message;
+            Logger.nk("Announcing " + item.Id + " failed.", ex);
+        }
+
+        var options = await announcementService.CheckAccessAsync(item.Id, displayed, spoken, failureReason != null, failureReason);
+        if (!options.ShowPopup())
+        {
+            announcementService.ForgetAnnouncement(item.Id);
+        }
+    }
+
+    private void ShowAnnouncement(AnnouncementItem item)
+    {
+        switch (item.DisplayMode)
+        {
+            case AnnouncementDisplayMode.ScrollBanner:
+                scrollToast = scrollToast ?? new ScrollToast();
+                scrollToast.ShowMessage(item.Text, item.AutoCloseAfterMs, item.Title);
+                scrollToast.ScheduleHide();
+                break;
+            case AnnouncementDisplayMode.FullScreen:
+                overlayWindow = overlayWindow ?? new OverlayWindow();
+                overlayWindow.ShowNotice(item.Title, item.Text, null);
+                overlayWindow.StartAutoHide(item.AutoCloseAfterMs);
+                break;
+            case AnnouncementDisplayMode.InfoPopup:
+                GetInfoPopup().ShowDetails(item.Text, null, item.Title);
+                infoPopup.StartCloseTimer(item.AutoCloseAfterMs);
+                break;
+            default:
+                toastWindow = toastWindow ?? new ToastWindow();
+                toastWindow.ShowMessage(item.Title, item.Text);
+                toastWindow.SetAutoHideDelay(item.AutoCloseAfterMs);
+                break;
+        }
+    }
+
+    private static void Speak(string text, int repeatCount)
+    {
+        using (var synthesizer = new SpeechSynthesizer())
+        {
+            synthesizer.SetOutputToDefaultAudioDevice();
+            for (var i = 0; i < repeatCount; i++)
+            {
+                synthesizer.Speak(text);
+            }
+        }
     }
 }
