@@ -68,9 +68,10 @@ public sealed class LauncherApplication
     [STAThread]
     public static void Main()
     {
-        // The program lives in the tray, so it ends only when told to.
+        // The program lives in the tray, so it ends only when told to. It starts once the dispatcher
+        // runs, so that awaited calls come back to the window thread.
         var application = new System.Windows.Application { ShutdownMode = System.Windows.ShutdownMode.OnExplicitShutdown };
-        new LauncherApplication(application);
+        application.Startup += (sender, e) => new LauncherApplication(application);
         application.Run();
     }
 

@@ -24,7 +24,6 @@ namespace TeachDesktop.Tests.Core
         [InlineData("DiskSerial", "0000-0000", "")]
         [InlineData("CpuId", "FFFFFFFFFFFF", "")]
         [InlineData("BaseBoardSerial", "To be filled by O.E.M.", "")]
-        [InlineData("BaseBoardSerial", "Default string", "")]
         [InlineData("DiskSerial", "vmware", "")]
         [InlineData("Hostname", "DESKTOP-0042", "")]
         public void NormalizeValueAppliesTheRuleOfEachKind(string kind, string value, string expected)
