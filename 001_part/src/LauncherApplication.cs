@@ -106,7 +106,8 @@ public sealed class LauncherApplication
     /// </summary>
     public void ajj()
     {
-        GetInfoPopup().ShowDetails(DesktopVersionInfo.GetCurrentVersion(), null, null);
+        infoPopup = infoPopup ?? new InfoPopup();
+        infoPopup.ShowDetails(DesktopVersionInfo.GetCurrentVersion(), null, null);
     }
 
     /// <summary>
@@ -186,11 +187,6 @@ public sealed class LauncherApplication
         }
     }
 
-    private InfoPopup GetInfoPopup()
-    {
-        return infoPopup ?? (infoPopup = new InfoPopup());
-    }
-
     /// <summary>
     /// A failed poll is logged, and the timer polls again.
     /// </summary>
@@ -267,7 +263,8 @@ public sealed class LauncherApplication
                 overlayWindow.StartAutoHide(item.AutoCloseAfterMs);
                 break;
             case AnnouncementDisplayMode.InfoPopup:
-                GetInfoPopup().ShowDetails(item.Text, null, item.Title);
+                infoPopup = infoPopup ?? new InfoPopup();
+                infoPopup.ShowDetails(item.Text, null, item.Title);
                 infoPopup.StartCloseTimer(item.AutoCloseAfterMs);
                 break;
             default:
