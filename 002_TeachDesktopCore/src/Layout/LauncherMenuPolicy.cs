@@ -15,11 +15,11 @@ namespace TeachDesktop.Core.Layout
         public static List<ShortcutDefinition> BuildVisibleShortcuts(IEnumerable<ShortcutDefinition> configured)
         {
             // Settings is always first, before any filtering, so stale configuration that omits it
-            // still shows it; a configured entry with the same id is not removed.
+            // still shows it; a configured entry with the same target is left out, so it shows once.
             var result = new List<ShortcutDefinition> { SettingsShortcut };
             // A null list yields only the settings entry; OrderBy is stable, so entries with equal
             // SortOrder keep their configured order.
-            result.AddRange((configured ?? Array.Empty<ShortcutDefinition>()).Where(x => x.IsVisible).OrderBy(x => x.SortOrder));
+            result.AddRange((configured ?? Array.Empty<ShortcutDefinition>()).Where(x => x.IsVisible && x.Target != SettingsShortcut.Target).OrderBy(x => x.SortOrder));
             return result;
         }
     }
