@@ -260,7 +260,8 @@ public sealed class LauncherApplication
             case AnnouncementDisplayMode.FullScreen:
                 overlayWindow = overlayWindow ?? new OverlayWindow();
                 overlayWindow.ShowNotice(item.Title, item.Text, null);
-                overlayWindow.StartAutoHide(item.AutoCloseAfterMs);
+                // StartAutoHide takes whole seconds, so part of a second rounds up.
+                overlayWindow.StartAutoHide((item.AutoCloseAfterMs + 999) / 1000);
                 break;
             case AnnouncementDisplayMode.InfoPopup:
                 infoPopup = infoPopup ?? new InfoPopup();

@@ -24,7 +24,11 @@ namespace 破解会导致电脑无限重启
         {
             InitializeComponent();
             WindowStartupLocation = WindowStartupLocation.Manual;
-            OkButton.Click += (sender, args) => Hide();
+            OkButton.Click += (sender, args) =>
+            {
+                _autoCloseTimer.Stop();
+                Hide();
+            };
             _autoCloseTimer.Tick += AutoCloseTimer_Tick;
             // Closing is cancelled unless ForceClose set the flag, so the user closing the window
             // only hides it and the instance stays reusable.
@@ -107,9 +111,11 @@ namespace 破解会导致电脑无限重启
             var mainWindow = System.Windows.Application.Current?.MainWindow;
             if (mainWindow != null && mainWindow.IsVisible)
             {
-                return new System.Drawing.Point(
-                    (int)Math.Round(mainWindow.Left + (mainWindow.Width / 2)),
-                    (int)Math.Round(mainWindow.Top + (mainWindow.Height / 2)));
+                // The centre is in DIPs and Screen.FromPoint takes device pixels.
+                var centre = PresentationSource.FromVisual(mainWindow).CompositionTarget.TransformToDevice.Transform(new Point(
+                    mainWindow.Left + (mainWindow.Width / 2),
+                    mainWindow.Top + (mainWindow.Height / 2)));
+                return new System.Drawing.Point((int)Math.Round(centre.X), (int)Math.Round(centre.Y));
             }
 
             return System.Windows.Forms.Cursor.Position;

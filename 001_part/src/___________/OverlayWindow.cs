@@ -23,6 +23,7 @@ namespace 破解会导致电脑无限重启
             InitializeComponent();
             CloseButton.Click += delegate
             {
+                autoHideTimer.Stop();
                 Hide();
             };
             autoHideTimer.Tick += delegate
@@ -84,7 +85,7 @@ namespace 破解会导致电脑无限重启
             autoHideTimer.Stop();
             if (displaySeconds.HasValue && displaySeconds.Value > 0)
             {
-                autoHideTimer.Interval = TimeSpan.FromMilliseconds(displaySeconds.Value);
+                autoHideTimer.Interval = TimeSpan.FromSeconds(displaySeconds.Value);
                 autoHideTimer.Start();
             }
         }
@@ -173,11 +174,11 @@ namespace 破解会导致电脑无限重启
             System.Windows.Window mainWindow = System.Windows.Application.Current?.MainWindow;
             if (mainWindow != null && mainWindow.IsVisible)
             {
-                // Uses the main window's Left and Width in DIPs as a point for Screen.FromPoint,
-                // which takes device pixels. Under scaling, this point is only approximate.
-                return new Drawing.Point(
-                    (int)Math.Round(mainWindow.Left + mainWindow.Width / 2.0),
-                    (int)Math.Round(mainWindow.Top + mainWindow.Height / 2.0));
+                // The centre is in DIPs and Screen.FromPoint takes device pixels.
+                System.Windows.Point centre = PresentationSource.FromVisual(mainWindow).CompositionTarget.TransformToDevice.Transform(new System.Windows.Point(
+                    mainWindow.Left + mainWindow.Width / 2.0,
+                    mainWindow.Top + mainWindow.Height / 2.0));
+                return new Drawing.Point((int)Math.Round(centre.X), (int)Math.Round(centre.Y));
             }
 
             return System.Windows.Forms.Cursor.Position;

@@ -16,7 +16,9 @@ namespace 破解会导致电脑无限重启
         public RadialLauncherWindow(IEnumerable<ShortcutDefinition> shortcuts, Action<ShortcutDefinition> open)
         {
             Width = 560;
-            SizeToContent = SizeToContent.Height;
+            // A fixed size, since the announcement windows find this window's monitor from its Width and
+            // Height, which stay NaN under SizeToContent.
+            Height = 400;
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
             var panel = new WrapPanel { Margin = new Thickness(12) };
             foreach (var shortcut in shortcuts)
@@ -38,7 +40,7 @@ namespace 破解会导致电脑无限重启
                 panel.Children.Add(button);
             }
 
-            Content = panel;
+            Content = new ScrollViewer { Content = panel, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
             Closing += (sender, e) =>
             {
                 e.Cancel = true;

@@ -76,7 +76,9 @@ namespace 破解会导致电脑无限重启
                 Window mainWindow = System.Windows.Application.Current.MainWindow;
                 if (mainWindow.IsVisible)
                 {
-                    return new System.Drawing.Point((int)Math.Round(mainWindow.Left + mainWindow.Width / 2), (int)Math.Round(mainWindow.Top + mainWindow.Height / 2));
+                    // The centre is in DIPs and Screen.FromPoint takes device pixels.
+                    System.Windows.Point centre = PresentationSource.FromVisual(mainWindow).CompositionTarget.TransformToDevice.Transform(new System.Windows.Point(mainWindow.Left + mainWindow.Width / 2, mainWindow.Top + mainWindow.Height / 2));
+                    return new System.Drawing.Point((int)Math.Round(centre.X), (int)Math.Round(centre.Y));
                 }
             }
 
@@ -138,6 +140,7 @@ namespace 破解会导致电脑无限重启
 
         private void OnCloseButtonClick(object sender, RoutedEventArgs e)
         {
+            autoHideTimer.Stop();
             Hide();
         }
     }
