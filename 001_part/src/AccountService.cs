@@ -1,4 +1,4 @@
-using 破解会导致电脑无限重启;
+using TeachDesktop;
 
 public sealed class AccountService
 {

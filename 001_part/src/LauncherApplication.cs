@@ -6,12 +6,12 @@ using System.Speech.Synthesis;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Windows.Threading;
+using TeachDesktop;
 using TeachDesktop.Core.Announcements;
 using TeachDesktop.Core.Layout;
 using TeachDesktop.Core.Runtime;
 using TeachDesktop.Core.Settings;
 using TeachDesktop.Core.Shortcuts;
-using 破解会导致电脑无限重启;
 
 /// <summary>
 /// The program: the launcher window, the tray icon with its popup, the web window and the

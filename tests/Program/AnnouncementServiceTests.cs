@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TeachDesktop.Core.Runtime;
 using Xunit;
-using 破解会导致电脑无限重启;
 
 namespace TeachDesktop.Tests.Program
 {

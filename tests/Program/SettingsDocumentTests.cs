@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using TeachDesktop.Core.Settings;
 using TeachDesktop.Core.Shortcuts;
 using Xunit;
-using 破解会导致电脑无限重启;
 
 namespace TeachDesktop.Tests.Program
 {

@@ -1,6 +1,5 @@
 using System.IO;
 using Xunit;
-using 破解会导致电脑无限重启;
 
 namespace TeachDesktop.Tests.Program
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     public sealed class ActiveAnnouncementCollection
     {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     public sealed class AnnouncementItem
     {
@@ -108,7 +108,7 @@ namespace 破解会导致电脑无限重启
     }
 }
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     public sealed class BoundingBox
     {
@@ -140,7 +140,7 @@ namespace 破解会导致电脑无限重启
     }
 }
 
-namespace 破解会导致电脑无限重启 {
+namespace TeachDesktop {
     public sealed class AnnouncerOptions {
         private readonly bool showPopup;
         private readonly bool allowSpeech;
@@ -167,7 +167,7 @@ namespace 破解会导致电脑无限重启 {
     }
 }
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     public sealed class SettingsDocument
     {

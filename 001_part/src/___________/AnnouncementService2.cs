@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using TeachDesktop.Core.Announcements;
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     public sealed class AnnouncementService2
     {

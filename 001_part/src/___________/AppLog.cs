@@ -1,6 +1,6 @@
 using System;
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     /// <summary>
     /// The log under the name these files use; it forwards to Logger.

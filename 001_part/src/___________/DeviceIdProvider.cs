@@ -4,7 +4,7 @@ using System.Management;
 using System.Net.NetworkInformation;
 using TeachDesktop.Core.Runtime;
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     /// <summary>
     /// Collects this machine's hardware identity components and turns them into its device ID.

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Net.NetworkInformation;
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     public sealed class NetworkProbe
     {

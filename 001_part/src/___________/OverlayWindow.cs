@@ -7,7 +7,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Drawing = System.Drawing;
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     /// <summary>
     /// 全屏提示窗口，可定时自动隐藏。

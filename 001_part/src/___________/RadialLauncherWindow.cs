@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using TeachDesktop.Core.Shortcuts;
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     /// <summary>
     /// The launcher, the program's main window: one button a shortcut. Closing only hides it, since

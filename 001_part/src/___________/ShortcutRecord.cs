@@ -1,4 +1,4 @@
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     /// <summary>
     /// One shortcut as settings.json stores it.

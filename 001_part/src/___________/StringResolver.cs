@@ -1,4 +1,4 @@
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     /// <summary>
     /// The string table under the name these files use; it forwards to the StringTable stand-in.

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows;
 using Forms = System.Windows.Forms;
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     public sealed partial class ToastWindow : Window
     {

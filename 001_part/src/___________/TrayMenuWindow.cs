@@ -7,7 +7,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Forms = System.Windows.Forms;
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     public sealed partial class TrayMenuWindow : Window, System.ComponentModel.INotifyPropertyChanged
     {

@@ -6,7 +6,7 @@ using System.Windows.Media;
 using Microsoft.Web.WebView2.Core;
 using TeachDesktop.Core.Layout;
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     /// <summary>
     /// Hosts a web page in WebView2 and keeps the window placement between sessions.

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using Microsoft.Web.WebView2.Core;
 
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     public static class WebViewRuntime
     {

@@ -1,4 +1,4 @@
-namespace 破解会导致电脑无限重启
+namespace TeachDesktop
 {
     public static class WebViewExtensions
     {
