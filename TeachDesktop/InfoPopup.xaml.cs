@@ -54,7 +54,7 @@ namespace TeachDesktop
             MessageText.Text = string.IsNullOrWhiteSpace(content) ? string.Empty : content.Trim();
             DetailText.Text = string.IsNullOrWhiteSpace(detail) ? string.Empty : detail.Trim();
             PositionNearTargetScreen();
-            Logger.Info("InfoPopup position: Left=" + Left + ", Top=" + Top + ", Width=" + Width + ", Height=" + Height + ".");
+            AppLog.Info("InfoPopup position: Left=" + Left + ", Top=" + Top + ", Width=" + Width + ", Height=" + Height + ".");
             // Any auto-close left from an earlier message is cancelled; a new delay takes effect
             // only through StartCloseTimer.
             _autoCloseTimer.Stop();

@@ -56,7 +56,7 @@ public sealed class LauncherApplication
 
         trayIcon = new NotifyIcon { Icon = CreateTrayIcon(), Visible = true };
         trayIcon.Click += (sender, e) => new LauncherPopup(this).PositionNearCursor();
-        CookieClient.LoadSettingsAsync().ContinueWith(task => Logger.nk("Loading the account failed.", task.Exception), TaskContinuationOptions.OnlyOnFaulted);
+        CookieClient.LoadSettingsAsync().ContinueWith(task => AppLog.Error("Loading the account failed.", task.Exception), TaskContinuationOptions.OnlyOnFaulted);
         if (settings.AnnouncerEnabled)
         {
             pollTimer.Tick += async (sender, e) => await PollAnnouncementsAsync();
@@ -167,7 +167,7 @@ public sealed class LauncherApplication
         }
         catch (Exception ex) when (ex is Win32Exception || ex is InvalidOperationException)
         {
-            Logger.nk("Opening " + target + " failed.", ex);
+            AppLog.Error("Opening " + target + " failed.", ex);
         }
     }
 
@@ -197,7 +197,7 @@ public sealed class LauncherApplication
             var collection = await announcementService.LoadAnnouncementsAsync();
             if (collection.RequiresLogin)
             {
-                Logger.nj("Announcements need a signed-in account.");
+                AppLog.Info("Announcements need a signed-in account.");
             }
 
             foreach (var item in collection.Items)
@@ -207,7 +207,7 @@ public sealed class LauncherApplication
         }
         catch (Exception ex)
         {
-            Logger.nk("Polling announcements failed.", ex);
+            AppLog.Error("Polling announcements failed.", ex);
         }
     }
 
@@ -238,7 +238,7 @@ public sealed class LauncherApplication
         catch (Exception ex)
         {
             failureReason = ex.Message;
-            Logger.nk("Announcing " + item.Id + " failed.", ex);
+            AppLog.Error("Announcing " + item.Id + " failed.", ex);
         }
 
         var options = await announcementService.CheckAccessAsync(item.Id, displayed, spoken, failureReason != null, failureReason);

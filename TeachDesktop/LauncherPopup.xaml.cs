@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using TeachDesktop;
 
 #pragma warning disable 1591
 
@@ -49,7 +50,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
     {
         get
         {
-            return string.IsNullOrWhiteSpace(userAccount?.Name) ? StringTable.aeb(873970246) : userAccount.Name;
+            return string.IsNullOrWhiteSpace(userAccount?.Name) ? StringResolver.Resolve(873970246) : userAccount.Name;
         }
     }
 
@@ -57,7 +58,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
     {
         get
         {
-            return string.IsNullOrWhiteSpace(userAccount?.Email) ? StringTable.aeb(873970101) : userAccount.Email;
+            return string.IsNullOrWhiteSpace(userAccount?.Email) ? StringResolver.Resolve(873970101) : userAccount.Email;
         }
     }
 
@@ -75,7 +76,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
                 return;
 
             isStartupEnabled = value;
-            OnPropertyChanged(StringTable.aeb(873970068));
+            OnPropertyChanged(StringResolver.Resolve(873970068));
         }
     }
 
@@ -91,7 +92,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
                 return;
 
             isHideLauncherOnStartupEnabled = value;
-            OnPropertyChanged(StringTable.aeb(873970173));
+            OnPropertyChanged(StringResolver.Resolve(873970173));
         }
     }
 
@@ -133,7 +134,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
         if (this.Top + this.ActualHeight > areaBottom - 8d)
             this.Top = areaBottom - this.ActualHeight - 8d;
 
-        Logger.nj(string.Format(StringTable.aeb(873970136), this.Left, this.Top, this.ActualWidth, this.ActualHeight));
+        AppLog.Info(string.Format(StringResolver.Resolve(873970136), this.Left, this.Top, this.ActualWidth, this.ActualHeight));
         Activate();
     }
 
@@ -177,12 +178,12 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
         try
         {
             startupSettings.ti(IsStartupEnabled);
-            Logger.nj(StringTable.aeb(873969941) + IsStartupEnabled);
+            AppLog.Info(StringResolver.Resolve(873969941) + IsStartupEnabled);
         }
         catch (System.Exception ex)
         {
-            Logger.nk(StringTable.aeb(873970030), ex);
-            System.Windows.MessageBox.Show(StringTable.aeb(873969992), StringTable.aeb(873959106), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+            AppLog.Error(StringResolver.Resolve(873970030), ex);
+            System.Windows.MessageBox.Show(StringResolver.Resolve(873969992), StringResolver.Resolve(873959106), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
             // On failure the checkbox is reset from the stored value so the UI matches what was
             // actually saved. This assignment raises the Checked or Unchecked event again, which
             // triggers another save attempt.
@@ -195,12 +196,12 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
         try
         {
             launcherSettings.zm(IsHideLauncherOnStartupEnabled);
-            Logger.nj(StringTable.aeb(873969827) + IsHideLauncherOnStartupEnabled);
+            AppLog.Info(StringResolver.Resolve(873969827) + IsHideLauncherOnStartupEnabled);
         }
         catch (System.Exception ex)
         {
-            Logger.nk(StringTable.aeb(873969906), ex);
-            System.Windows.MessageBox.Show(StringTable.aeb(873969862), StringTable.aeb(873959106), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+            AppLog.Error(StringResolver.Resolve(873969906), ex);
+            System.Windows.MessageBox.Show(StringResolver.Resolve(873969862), StringResolver.Resolve(873959106), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
             // The stored value is read back so the checkbox reflects the real setting. Setting the
             // property fires the toggle handler again.
             IsHideLauncherOnStartupEnabled = launcherSettings.zl();
@@ -235,7 +236,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
                 // losing focus with the cursor outside closes it.
                 if (IsActive || cursorOver)
                 {
-                    Logger.nj(StringTable.aeb(873973690) + IsActive + StringTable.aeb(873973637) + cursorOver);
+                    AppLog.Info(StringResolver.Resolve(873973690) + IsActive + StringResolver.Resolve(873973637) + cursorOver);
                     return;
                 }
 
@@ -244,7 +245,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
         }
         catch (System.Exception ex)
         {
-            Logger.nk(StringTable.aeb(873970289), ex);
+            AppLog.Error(StringResolver.Resolve(873970289), ex);
         }
     }
 
@@ -292,7 +293,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
         }
         catch (System.Exception ex)
         {
-            Logger.nk(StringTable.aeb(873969697), ex);
+            AppLog.Error(StringResolver.Resolve(873969697), ex);
             // If the point cannot be mapped, for example after the window is gone, the cursor is
             // treated as outside.
             return false;

@@ -56,7 +56,7 @@ namespace TeachDesktop
         {
             // A blank message leaves the block empty, and the next line collapses it, so the
             // header row takes no space.
-            MessageBlock.Text = string.IsNullOrWhiteSpace(message) ? string.Empty : StringTable.aeb(873957192) + message.Trim();
+            MessageBlock.Text = string.IsNullOrWhiteSpace(message) ? string.Empty : StringResolver.Resolve(873957192) + message.Trim();
             MessageBlock.Visibility = string.IsNullOrWhiteSpace(MessageBlock.Text) ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
             TitleBlock.Text = string.IsNullOrWhiteSpace(title) ? string.Empty : title.Trim();
             TitleBlock.Visibility = string.IsNullOrWhiteSpace(TitleBlock.Text) ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;

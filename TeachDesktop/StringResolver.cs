@@ -1,13 +1,16 @@
+using System.Globalization;
+
 namespace TeachDesktop
 {
     /// <summary>
-    /// The string table under the name these files use; it forwards to the StringTable stand-in.
+    /// Stand-in for the program's string table. The strings behind the ids are not part of this
+    /// source, so each id gives a placeholder made of its digits.
     /// </summary>
     public static class StringResolver
     {
         public static string Resolve(int id)
         {
-            return StringTable.aeb(id);
+            return id.ToString(CultureInfo.InvariantCulture);
         }
     }
 }

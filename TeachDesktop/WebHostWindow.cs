@@ -30,8 +30,8 @@ namespace TeachDesktop
             InitializeComponent();
             // The help link comes from app settings, with a built-in value used when the key is
             // missing.
-            helpUrl = System.Configuration.ConfigurationManager.AppSettings[StringTable.aeb(873962295)] ?? StringTable.aeb(873962269);
-            Logger.nj(StringTable.aeb(873962341));
+            helpUrl = System.Configuration.ConfigurationManager.AppSettings[StringResolver.Resolve(873962295)] ?? StringResolver.Resolve(873962269);
+            AppLog.Info(StringResolver.Resolve(873962341));
             Loaded += OnWindowLoaded;
             Closing += OnWindowClosing;
         }
@@ -39,8 +39,8 @@ namespace TeachDesktop
         public void ShowPage(string url, string title)
         {
             pageUrl = url;
-            Title = (string.IsNullOrWhiteSpace(title) ? StringTable.aeb(873962308) : title);
-            Logger.nj(StringTable.aeb(873962167) + Title + StringTable.aeb(873962129) + url + StringTable.aeb(873962117) + webViewReady);
+            Title = (string.IsNullOrWhiteSpace(title) ? StringResolver.Resolve(873962308) : title);
+            AppLog.Info(StringResolver.Resolve(873962167) + Title + StringResolver.Resolve(873962129) + url + StringResolver.Resolve(873962117) + webViewReady);
             // Before WebView2 is ready, only the URL is stored. OnWindowLoaded navigates to it
             // once initialization finishes.
             if (webViewReady && WebView.CoreWebView2 != null)
@@ -64,7 +64,7 @@ namespace TeachDesktop
             Top = placement.Top;
             Width = placement.Width;
             Height = placement.Height;
-            Logger.nj(StringTable.aeb(873962225) + workArea.Left + StringTable.aeb(873962176) + workArea.Top + StringTable.aeb(873962176) + workArea.Width + StringTable.aeb(873962176) + workArea.Height + StringTable.aeb(873962040) + screenArea.Left + StringTable.aeb(873962176) + screenArea.Top + StringTable.aeb(873962176) + screenArea.Width + StringTable.aeb(873962176) + screenArea.Height + StringTable.aeb(873962018) + Left + StringTable.aeb(873962176) + Top + StringTable.aeb(873962176) + Width + StringTable.aeb(873962176) + Height + StringTable.aeb(873962002));
+            AppLog.Info(StringResolver.Resolve(873962225) + workArea.Left + StringResolver.Resolve(873962176) + workArea.Top + StringResolver.Resolve(873962176) + workArea.Width + StringResolver.Resolve(873962176) + workArea.Height + StringResolver.Resolve(873962040) + screenArea.Left + StringResolver.Resolve(873962176) + screenArea.Top + StringResolver.Resolve(873962176) + screenArea.Width + StringResolver.Resolve(873962176) + screenArea.Height + StringResolver.Resolve(873962018) + Left + StringResolver.Resolve(873962176) + Top + StringResolver.Resolve(873962176) + Width + StringResolver.Resolve(873962176) + Height + StringResolver.Resolve(873962002));
         }
 
         public void CloseForExit()
@@ -78,14 +78,14 @@ namespace TeachDesktop
 
         private async void OnWindowLoaded(object sender, RoutedEventArgs e)
         {
-            Logger.nj(StringTable.aeb(873962804) + webViewReady);
+            AppLog.Info(StringResolver.Resolve(873962804) + webViewReady);
             // Loaded can fire again after the window is hidden and shown. In that case WebView2 is
             // reused and the stored page is reloaded instead of being initialized again.
             if (webViewReady)
             {
                 if (!string.IsNullOrWhiteSpace(pageUrl) && WebView.CoreWebView2 != null)
                 {
-                    Logger.nj(StringTable.aeb(873962763));
+                    AppLog.Info(StringResolver.Resolve(873962763));
                     WebView.CoreWebView2.Navigate(pageUrl);
                 }
                 return;
@@ -96,13 +96,13 @@ namespace TeachDesktop
             // Repair button are shown.
             if (!networkProbe.ahz(out probeResult))
             {
-                Logger.nj(StringTable.aeb(873962684));
-                StatusText.Text = StringTable.aeb(873962638);
+                AppLog.Info(StringResolver.Resolve(873962684));
+                StatusText.Text = StringResolver.Resolve(873962638);
                 StatusGrid.Visibility = Visibility.Visible;
                 return;
             }
-            StatusText.Text = StringTable.aeb(873962545) + probeResult;
-            Logger.nj(StringTable.aeb(873962518) + probeResult);
+            StatusText.Text = StringResolver.Resolve(873962545) + probeResult;
+            AppLog.Info(StringResolver.Resolve(873962518) + probeResult);
 
             try
             {
@@ -119,10 +119,10 @@ namespace TeachDesktop
                 // Set only after the settings and setup are applied, so ShowPage will not navigate
                 // a half-configured view.
                 webViewReady = true;
-                Logger.nj(StringTable.aeb(873962609));
+                AppLog.Info(StringResolver.Resolve(873962609));
                 if (!string.IsNullOrWhiteSpace(pageUrl))
                 {
-                    Logger.nj(StringTable.aeb(873962567));
+                    AppLog.Info(StringResolver.Resolve(873962567));
                     WebView.CoreWebView2.Navigate(pageUrl);
                 }
             }
@@ -130,8 +130,8 @@ namespace TeachDesktop
             {
                 // Any failure while creating the environment or initializing the view lands here,
                 // and the window falls back to the status view.
-                Logger.nk(StringTable.aeb(873962384), ex);
-                StatusText.Text = StringTable.aeb(873962460) + ex.Message;
+                AppLog.Error(StringResolver.Resolve(873962384), ex);
+                StatusText.Text = StringResolver.Resolve(873962460) + ex.Message;
                 StatusGrid.Visibility = Visibility.Visible;
                 WebView.Visibility = Visibility.Collapsed;
             }
@@ -144,14 +144,14 @@ namespace TeachDesktop
             SaveWindowPlacement();
             if (allowClose)
             {
-                Logger.nj(StringTable.aeb(873961994));
+                AppLog.Info(StringResolver.Resolve(873961994));
                 return;
             }
             // Without allowClose, closing only hides the window, which keeps the WebView2 instance
             // alive.
             e.Cancel = true;
             Hide();
-            Logger.nj(StringTable.aeb(873962073));
+            AppLog.Info(StringResolver.Resolve(873962073));
         }
 
         private void OnRepairButtonClick(object sender, RoutedEventArgs e)
