@@ -39,7 +39,7 @@ namespace TeachDesktop
             // is Embedded only for a Web shortcut whose stored type matches one of two accepted
             // strings, ignoring case. Every other combination gives External, so an App shortcut
             // is never embedded.
-            System.Func<ShortcutRecord, int, TeachDesktop.Core.Shortcuts.ShortcutDefinition> selector = (record, index) => new global::TeachDesktop.Core.Shortcuts.ShortcutDefinition((record.bat ?? string.Empty), (record.bau == StringResolver.Resolve(1352431848) ? global::TeachDesktop.Core.Shortcuts.ShortcutKind.Web : global::TeachDesktop.Core.Shortcuts.ShortcutKind.App), (record.bav ?? string.Empty), (string.IsNullOrWhiteSpace(record.bax) ? StringResolver.Resolve(1352431863) : record.bax), record.baz, ((record.bba > 0) ? record.bba : (index + 1)), (string.IsNullOrWhiteSpace(record.bay) ? null : record.bay), (((record.bau == StringResolver.Resolve(1352431848)) && (string.Equals(record.baw, StringResolver.Resolve(1352431749), System.StringComparison.OrdinalIgnoreCase) || string.Equals(record.baw, StringResolver.Resolve(1352431765), System.StringComparison.OrdinalIgnoreCase))) ? global::TeachDesktop.Core.Shortcuts.ShortcutTargetType.Embedded : global::TeachDesktop.Core.Shortcuts.ShortcutTargetType.External));
+            System.Func<ShortcutRecord, int, TeachDesktop.Core.Shortcuts.ShortcutDefinition> selector = (record, index) => new global::TeachDesktop.Core.Shortcuts.ShortcutDefinition((record.Label ?? string.Empty), (record.Kind == StringResolver.Resolve(1352431848) ? global::TeachDesktop.Core.Shortcuts.ShortcutKind.Web : global::TeachDesktop.Core.Shortcuts.ShortcutKind.App), (record.Target ?? string.Empty), (string.IsNullOrWhiteSpace(record.ColorHex) ? StringResolver.Resolve(1352431863) : record.ColorHex), record.IsVisible, ((record.SortOrder > 0) ? record.SortOrder : (index + 1)), (string.IsNullOrWhiteSpace(record.IconKey) ? null : record.IconKey), (((record.Kind == StringResolver.Resolve(1352431848)) && (string.Equals(record.TargetType, StringResolver.Resolve(1352431749), System.StringComparison.OrdinalIgnoreCase) || string.Equals(record.TargetType, StringResolver.Resolve(1352431765), System.StringComparison.OrdinalIgnoreCase))) ? global::TeachDesktop.Core.Shortcuts.ShortcutTargetType.Embedded : global::TeachDesktop.Core.Shortcuts.ShortcutTargetType.External));
             // The result keeps the stored array's order. The index passed to the selector is the
             // array position, not the sort order.
             System.Collections.Generic.List<TeachDesktop.Core.Shortcuts.ShortcutDefinition> list = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(src, selector));
@@ -75,14 +75,14 @@ namespace TeachDesktop
             System.Collections.Generic.IReadOnlyList<TeachDesktop.Core.Shortcuts.ShortcutDefinition> shortcuts = settings.Shortcuts;
             System.Func<TeachDesktop.Core.Shortcuts.ShortcutDefinition, ShortcutRecord> selector2 = (TeachDesktop.Core.Shortcuts.ShortcutDefinition definition) => new ShortcutRecord
             {
-                bat = definition.Label,
-                bau = ((definition.Kind == TeachDesktop.Core.Shortcuts.ShortcutKind.Web) ? StringResolver.Resolve(1352431848) : StringResolver.Resolve(1352431780)),
-                bav = definition.Target,
-                baw = ((definition.TargetType == TeachDesktop.Core.Shortcuts.ShortcutTargetType.Embedded) ? StringResolver.Resolve(1352431749) : StringResolver.Resolve(1352431797)),
-                bax = definition.ColorHex,
-                bay = definition.IconKey,
-                baz = definition.IsVisible,
-                bba = definition.SortOrder
+                Label = definition.Label,
+                Kind = ((definition.Kind == TeachDesktop.Core.Shortcuts.ShortcutKind.Web) ? StringResolver.Resolve(1352431848) : StringResolver.Resolve(1352431780)),
+                Target = definition.Target,
+                TargetType = ((definition.TargetType == TeachDesktop.Core.Shortcuts.ShortcutTargetType.Embedded) ? StringResolver.Resolve(1352431749) : StringResolver.Resolve(1352431797)),
+                ColorHex = definition.ColorHex,
+                IconKey = definition.IconKey,
+                IsVisible = definition.IsVisible,
+                SortOrder = definition.SortOrder
             };
             document.Shortcuts = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(shortcuts, selector2));
             return document;

@@ -6,27 +6,27 @@ namespace TeachDesktop
     public sealed class ShortcutRecord
     {
         [global::Newtonsoft.Json.JsonPropertyAttribute("label")]
-        public string bat;
+        public string Label;
 
         [global::Newtonsoft.Json.JsonPropertyAttribute("kind")]
-        public string bau;
+        public string Kind;
 
         [global::Newtonsoft.Json.JsonPropertyAttribute("target")]
-        public string bav;
+        public string Target;
 
         [global::Newtonsoft.Json.JsonPropertyAttribute("targetType")]
-        public string baw;
+        public string TargetType;
 
         [global::Newtonsoft.Json.JsonPropertyAttribute("colorHex")]
-        public string bax;
+        public string ColorHex;
 
         [global::Newtonsoft.Json.JsonPropertyAttribute("iconKey")]
-        public string bay;
+        public string IconKey;
 
         [global::Newtonsoft.Json.JsonPropertyAttribute("isVisible")]
-        public bool baz;
+        public bool IsVisible;
 
         [global::Newtonsoft.Json.JsonPropertyAttribute("sortOrder")]
-        public int bba;
+        public int SortOrder;
     }
 }
