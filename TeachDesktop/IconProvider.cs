@@ -6,7 +6,7 @@ using System.Windows.Media.Imaging;
 /// </summary>
 public static class IconProvider
 {
-    public static BitmapSource ahn()
+    public static BitmapSource GetBannerImage()
     {
         return BitmapSource.Create(32, 32, 96, 96, PixelFormats.Bgra32, null, new byte[32 * 32 * 4], 32 * 4);
     }

@@ -49,7 +49,7 @@ public sealed class LauncherApplication
         settings = SettingsDocument.Load(settingsPath);
         launcherWindow = new RadialLauncherWindow(LauncherMenuPolicy.BuildVisibleShortcuts(settings.Shortcuts), OpenShortcut);
         application.MainWindow = launcherWindow;
-        if (!new LauncherSettings().zl())
+        if (!new LauncherSettings().LoadHideOnStartup())
         {
             launcherWindow.Show();
         }
@@ -78,7 +78,7 @@ public sealed class LauncherApplication
     /// <summary>
     /// Shows and activates the launcher window.
     /// </summary>
-    public void ajf()
+    public void ShowLauncher()
     {
         launcherWindow.Show();
         launcherWindow.WindowState = System.Windows.WindowState.Normal;
@@ -88,7 +88,7 @@ public sealed class LauncherApplication
     /// <summary>
     /// Opens the platform in the web window.
     /// </summary>
-    public void ajg()
+    public void OpenAccount()
     {
         OpenWebPage(settings.PlatformOrigin, null);
     }
@@ -96,7 +96,7 @@ public sealed class LauncherApplication
     /// <summary>
     /// Opens settings.json with the shell.
     /// </summary>
-    public void ajl()
+    public void OpenSettings()
     {
         OpenWithShell(settingsPath);
     }
@@ -104,7 +104,7 @@ public sealed class LauncherApplication
     /// <summary>
     /// Shows the program's version.
     /// </summary>
-    public void ajj()
+    public void ShowAbout()
     {
         infoPopup = infoPopup ?? new InfoPopup();
         infoPopup.ShowDetails(DesktopVersionInfo.GetCurrentVersion(), null, null);
@@ -113,7 +113,7 @@ public sealed class LauncherApplication
     /// <summary>
     /// Ends the program.
     /// </summary>
-    public void ajk()
+    public void Exit()
     {
         pollTimer.Stop();
         webHostWindow?.CloseForExit();
@@ -134,7 +134,7 @@ public sealed class LauncherApplication
         }
         else if (shortcut.Target == LauncherMenuPolicy.SettingsShortcut.Target)
         {
-            ajl();
+            OpenSettings();
         }
         else
         {

@@ -30,9 +30,9 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
     public LauncherPopup(LauncherApplication launcher)
     {
         launcherApplication = launcher;
-        userAccount = new AccountService().jh();
-        isStartupEnabled = startupSettings.th();
-        isHideLauncherOnStartupEnabled = launcherSettings.zl();
+        userAccount = new AccountService().LoadUser();
+        isStartupEnabled = startupSettings.IsEnabled();
+        isHideLauncherOnStartupEnabled = launcherSettings.LoadHideOnStartup();
         InitializeComponent();
         this.DataContext = this;
         this.Deactivated += new System.EventHandler(OnDeactivated);
@@ -42,7 +42,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
     {
         get
         {
-            return IconProvider.ahn();
+            return IconProvider.GetBannerImage();
         }
     }
 
@@ -152,32 +152,32 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
     private void OnOpenLauncherClick(object sender, System.Windows.RoutedEventArgs e)
     {
         ClosePopup();
-        launcherApplication.ajf();
+        launcherApplication.ShowLauncher();
     }
 
     private void OnAccountClick(object sender, System.Windows.RoutedEventArgs e)
     {
         ClosePopup();
-        launcherApplication.ajg();
+        launcherApplication.OpenAccount();
     }
 
     private void OnSettingsClick(object sender, System.Windows.RoutedEventArgs e)
     {
         ClosePopup();
-        launcherApplication.ajl();
+        launcherApplication.OpenSettings();
     }
 
     private void OnAboutClick(object sender, System.Windows.RoutedEventArgs e)
     {
         ClosePopup();
-        launcherApplication.ajj();
+        launcherApplication.ShowAbout();
     }
 
     private void OnStartupToggled(object sender, System.Windows.RoutedEventArgs e)
     {
         try
         {
-            startupSettings.ti(IsStartupEnabled);
+            startupSettings.SetEnabled(IsStartupEnabled);
             AppLog.Info(StringResolver.Resolve(873969941) + IsStartupEnabled);
         }
         catch (System.Exception ex)
@@ -187,7 +187,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
             // On failure the checkbox is reset from the stored value so the UI matches what was
             // actually saved. This assignment raises the Checked or Unchecked event again, which
             // triggers another save attempt.
-            IsStartupEnabled = startupSettings.th();
+            IsStartupEnabled = startupSettings.IsEnabled();
         }
     }
 
@@ -195,7 +195,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
     {
         try
         {
-            launcherSettings.zm(IsHideLauncherOnStartupEnabled);
+            launcherSettings.SaveHideOnStartup(IsHideLauncherOnStartupEnabled);
             AppLog.Info(StringResolver.Resolve(873969827) + IsHideLauncherOnStartupEnabled);
         }
         catch (System.Exception ex)
@@ -204,14 +204,14 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
             System.Windows.MessageBox.Show(StringResolver.Resolve(873969862), StringResolver.Resolve(873959106), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
             // The stored value is read back so the checkbox reflects the real setting. Setting the
             // property fires the toggle handler again.
-            IsHideLauncherOnStartupEnabled = launcherSettings.zl();
+            IsHideLauncherOnStartupEnabled = launcherSettings.LoadHideOnStartup();
         }
     }
 
     private void OnExitClick(object sender, System.Windows.RoutedEventArgs e)
     {
         ClosePopup();
-        launcherApplication.ajk();
+        launcherApplication.Exit();
     }
 
     private async void OnDeactivated(object sender, System.EventArgs e)

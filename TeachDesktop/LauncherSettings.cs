@@ -9,7 +9,7 @@ public sealed class LauncherSettings
 
     private const string ValueName = "HideLauncherOnStartup";
 
-    public bool zl()
+    public bool LoadHideOnStartup()
     {
         using (var key = Registry.CurrentUser.OpenSubKey(KeyPath))
         {
@@ -17,7 +17,7 @@ public sealed class LauncherSettings
         }
     }
 
-    public void zm(bool hide)
+    public void SaveHideOnStartup(bool hide)
     {
         using (var key = Registry.CurrentUser.CreateSubKey(KeyPath))
         {

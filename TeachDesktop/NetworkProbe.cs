@@ -8,7 +8,7 @@ namespace TeachDesktop
         /// <summary>
         /// True when a network interface other than loopback is up; the result names it.
         /// </summary>
-        public bool ahz(out string result)
+        public bool IsNetworkAvailable(out string result)
         {
             var up = NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault(x => x.OperationalStatus == OperationalStatus.Up && x.NetworkInterfaceType != NetworkInterfaceType.Loopback);
             result = up?.Name ?? string.Empty;

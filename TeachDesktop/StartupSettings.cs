@@ -12,7 +12,7 @@ public sealed class StartupSettings
 
     private static readonly string Command = "\"" + typeof(StartupSettings).Assembly.Location + "\"";
 
-    public bool th()
+    public bool IsEnabled()
     {
         using (var key = Registry.CurrentUser.OpenSubKey(RunKeyPath))
         {
@@ -20,7 +20,7 @@ public sealed class StartupSettings
         }
     }
 
-    public void ti(bool enabled)
+    public void SetEnabled(bool enabled)
     {
         using (var key = Registry.CurrentUser.CreateSubKey(RunKeyPath))
         {

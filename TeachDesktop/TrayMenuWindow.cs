@@ -22,11 +22,11 @@ namespace TeachDesktop
         public TrayMenuWindow(LauncherApplication bootstrap)
         {
             this.bootstrap = bootstrap;
-            user = new AccountService().jh();
+            user = new AccountService().LoadUser();
             // Both options are read before DataContext is set, so the first binding pass shows the
             // stored values.
-            isStartupEnabled = startupSettings.th();
-            isHideLauncherOnStartupEnabled = launcherPreferences.zl();
+            isStartupEnabled = startupSettings.IsEnabled();
+            isHideLauncherOnStartupEnabled = launcherPreferences.LoadHideOnStartup();
             InitializeComponent();
             DataContext = this;
             Deactivated += OnWindowDeactivated;
@@ -34,7 +34,7 @@ namespace TeachDesktop
 
         public BitmapSource HeaderIcon
         {
-            get { return IconProvider.ahn(); }
+            get { return IconProvider.GetBannerImage(); }
         }
 
         public string UserDisplayName
@@ -157,19 +157,19 @@ namespace TeachDesktop
         private void OnFirstMenuButtonClick(object sender, RoutedEventArgs e)
         {
             CloseMenu();
-            bootstrap.ajf();
+            bootstrap.ShowLauncher();
         }
 
         private void OnSecondMenuButtonClick(object sender, RoutedEventArgs e)
         {
             CloseMenu();
-            bootstrap.ajg();
+            bootstrap.OpenAccount();
         }
 
         private void OnThirdMenuButtonClick(object sender, RoutedEventArgs e)
         {
             CloseMenu();
-            bootstrap.ajl();
+            bootstrap.OpenSettings();
         }
 
         private void OnStartupOptionChanged(object sender, RoutedEventArgs e)
@@ -177,7 +177,7 @@ namespace TeachDesktop
             try
             {
                 bool isEnabled = IsStartupEnabled;
-                startupSettings.ti(isEnabled);
+                startupSettings.SetEnabled(isEnabled);
                 AppLog.Info("开机自动启动已经修改。IsEnabled：" + isEnabled);
             }
             catch (Exception ex)
@@ -186,7 +186,7 @@ namespace TeachDesktop
                 System.Windows.MessageBox.Show("修改开机自动启动设置失败，请稍后重试。", "拨客", MessageBoxButton.OK, MessageBoxImage.Warning);
                 // Reloads the stored value after a failed write, so the checkbox shows the real
                 // setting again.
-                IsStartupEnabled = startupSettings.th();
+                IsStartupEnabled = startupSettings.IsEnabled();
             }
         }
 
@@ -195,7 +195,7 @@ namespace TeachDesktop
             try
             {
                 bool isEnabled = IsHideLauncherOnStartupEnabled;
-                launcherPreferences.zm(isEnabled);
+                launcherPreferences.SaveHideOnStartup(isEnabled);
                 AppLog.Info("启用自动运行拨客时隐藏主窗口已经修改。IsEnabled：" + isEnabled);
             }
             catch (Exception ex)
@@ -204,14 +204,14 @@ namespace TeachDesktop
                 System.Windows.MessageBox.Show("保存设置失败，请稍后重试。", "拨客", MessageBoxButton.OK, MessageBoxImage.Warning);
                 // Restores the saved preference so the checkbox does not show a value that was
                 // never stored.
-                IsHideLauncherOnStartupEnabled = launcherPreferences.zl();
+                IsHideLauncherOnStartupEnabled = launcherPreferences.LoadHideOnStartup();
             }
         }
 
         private void OnBottomMenuButtonClick(object sender, RoutedEventArgs e)
         {
             CloseMenu();
-            bootstrap.ajk();
+            bootstrap.Exit();
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace TeachDesktop
             // The work area arrives in device pixels and is converted to DIPs before any clamping
             // or sizing.
             ScreenWorkArea screenArea = ToDeviceIndependent(workArea);
-            SavedPlacement savedState = placementStore.ik();
+            SavedPlacement savedState = placementStore.Load();
             WindowPlacement placement = CalculatePlacement(screenArea, savedState);
             // The minimum size is 960×640 DIPs, but never more than the work area, so small
             // screens can still fit the window.
@@ -94,7 +94,7 @@ namespace TeachDesktop
             string probeResult;
             // If the probe fails, WebView2 is never created, and only the status text and the
             // Repair button are shown.
-            if (!networkProbe.ahz(out probeResult))
+            if (!networkProbe.IsNetworkAvailable(out probeResult))
             {
                 AppLog.Info(StringResolver.Resolve(873962684));
                 StatusText.Text = StringResolver.Resolve(873962638);
@@ -106,7 +106,7 @@ namespace TeachDesktop
 
             try
             {
-                CoreWebView2Environment environment = await WebViewRuntime.td();
+                CoreWebView2Environment environment = await WebViewRuntime.CreateEnvironmentAsync();
                 // The control is made visible before EnsureCoreWebView2Async, and the catch block
                 // collapses it again if initialization throws.
                 WebView.Visibility = Visibility.Visible;
@@ -211,7 +211,7 @@ namespace TeachDesktop
             // at those sizes.
             if (WindowState == WindowState.Normal && Width > 0.0 && Height > 0.0)
             {
-                placementStore.il(Left, Top, Width, Height);
+                placementStore.Save(Left, Top, Width, Height);
             }
         }
 

@@ -8,7 +8,7 @@ namespace TeachDesktop
         /// <summary>
         /// The WebView2 environment, with its user data kept in the program's data folder.
         /// </summary>
-        public static Task<CoreWebView2Environment> td()
+        public static Task<CoreWebView2Environment> CreateEnvironmentAsync()
         {
             return CoreWebView2Environment.CreateAsync(null, DataFolder.PathOf("WebView2"));
         }

@@ -84,7 +84,7 @@ namespace TeachDesktop.Tests.Program
 
             Assert.False(firstAnswer.Authenticated);
             Assert.True(account.Authenticated);
-            Assert.Equal("Ada", new AccountService().jh().Name);
+            Assert.Equal("Ada", new AccountService().LoadUser().Name);
             Assert.Equal("ada@school.example", account.Email);
         }
 

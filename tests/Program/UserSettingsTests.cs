@@ -9,19 +9,19 @@ namespace TeachDesktop.Tests.Program
         public void StartWithWindowsIsTurnedOnAndOff()
         {
             var startupSettings = new StartupSettings();
-            var before = startupSettings.th();
+            var before = startupSettings.IsEnabled();
             try
             {
-                startupSettings.ti(true);
-                Assert.True(new StartupSettings().th());
-                startupSettings.ti(false);
-                Assert.False(new StartupSettings().th());
-                startupSettings.ti(false);
-                Assert.False(startupSettings.th());
+                startupSettings.SetEnabled(true);
+                Assert.True(new StartupSettings().IsEnabled());
+                startupSettings.SetEnabled(false);
+                Assert.False(new StartupSettings().IsEnabled());
+                startupSettings.SetEnabled(false);
+                Assert.False(startupSettings.IsEnabled());
             }
             finally
             {
-                startupSettings.ti(before);
+                startupSettings.SetEnabled(before);
             }
         }
 
@@ -29,17 +29,17 @@ namespace TeachDesktop.Tests.Program
         public void HideLauncherOnStartupIsTurnedOnAndOff()
         {
             var launcherSettings = new LauncherSettings();
-            var before = launcherSettings.zl();
+            var before = launcherSettings.LoadHideOnStartup();
             try
             {
-                launcherSettings.zm(true);
-                Assert.True(new LauncherSettings().zl());
-                launcherSettings.zm(false);
-                Assert.False(new LauncherSettings().zl());
+                launcherSettings.SaveHideOnStartup(true);
+                Assert.True(new LauncherSettings().LoadHideOnStartup());
+                launcherSettings.SaveHideOnStartup(false);
+                Assert.False(new LauncherSettings().LoadHideOnStartup());
             }
             finally
             {
-                launcherSettings.zm(before);
+                launcherSettings.SaveHideOnStartup(before);
             }
         }
 
@@ -51,11 +51,11 @@ namespace TeachDesktop.Tests.Program
             try
             {
                 File.Delete(path);
-                Assert.Null(new PlacementStore().ik());
+                Assert.Null(new PlacementStore().Load());
 
-                new PlacementStore().il(120.5, 80, 1280, 832);
+                new PlacementStore().Save(120.5, 80, 1280, 832);
 
-                var saved = new PlacementStore().ik();
+                var saved = new PlacementStore().Load();
                 Assert.Equal(new[] { 120.5, 80, 1280, 832 }, new[] { saved.Left, saved.Top, saved.Width, saved.Height });
             }
             finally
