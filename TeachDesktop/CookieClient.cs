@@ -30,7 +30,7 @@ namespace TeachDesktop
             using (var request = new HttpRequestMessage(HttpMethod.Post, url))
             {
                 request.Content = new StringContent(jsonBody, Encoding.UTF8, "application/json");
-                request.Headers.Referrer = new Uri(AnnouncementService2.ServerOrigin + "/");
+                request.Headers.Referrer = new Uri(AnnouncementService.ServerOrigin + "/");
                 return await SendAsync(request);
             }
         }
@@ -40,7 +40,7 @@ namespace TeachDesktop
         /// </summary>
         public static async Task<UserAccount> LoadSettingsAsync()
         {
-            var responseText = await FetchPageAsync(AnnouncementService2.ServerOrigin + "/api/client/settings");
+            var responseText = await FetchPageAsync(AnnouncementService.ServerOrigin + "/api/client/settings");
             return responseText == null ? null : (LastAccount = JsonConvert.DeserializeObject<UserAccount>(responseText));
         }
 

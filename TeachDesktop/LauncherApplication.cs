@@ -29,7 +29,7 @@ public sealed class LauncherApplication
 
     private readonly NotifyIcon trayIcon;
 
-    private readonly AnnouncementService2 announcementService = new AnnouncementService2();
+    private readonly AnnouncementService announcementService = new AnnouncementService();
 
     private readonly DispatcherTimer pollTimer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(1) };
 
@@ -241,7 +241,7 @@ public sealed class LauncherApplication
             AppLog.Error("Announcing " + item.Id + " failed.", ex);
         }
 
-        var options = await announcementService.CheckAccessAsync(item.Id, displayed, spoken, failureReason != null, failureReason);
+        var options = await announcementService.ReportCompletionAsync(item.Id, displayed, spoken, failureReason != null, failureReason);
         if (!options.ShowPopup())
         {
             announcementService.ForgetAnnouncement(item.Id);

@@ -10,7 +10,7 @@ using Xunit;
 namespace TeachDesktop.Tests.Program
 {
     /// <summary>
-    /// Runs AnnouncementService2 and CookieClient against the stand-in server, started anew for each
+    /// Runs AnnouncementService and CookieClient against the stand-in server, started anew for each
     /// test on the origin that the test's App.config names.
     /// </summary>
     public class AnnouncementServiceTests : IDisposable
@@ -33,7 +33,7 @@ namespace TeachDesktop.Tests.Program
             server.Start();
         }
 
-        private static async Task<string[]> LoadIdsAsync(AnnouncementService2 service)
+        private static async Task<string[]> LoadIdsAsync(AnnouncementService service)
         {
             return (await service.LoadAnnouncementsAsync()).Items.Select(x => x.Id).ToArray();
         }
@@ -42,7 +42,7 @@ namespace TeachDesktop.Tests.Program
         public async Task EachAnnouncementIsReturnedOnceUntilItIsForgotten()
         {
             StartServer("a1", "a2", "a1");
-            var service = new AnnouncementService2();
+            var service = new AnnouncementService();
 
             var first = await service.LoadAnnouncementsAsync();
 
@@ -59,18 +59,18 @@ namespace TeachDesktop.Tests.Program
         public async Task AReportedAnnouncementIsListedNoMoreForThisClient()
         {
             StartServer("r1", "r2");
-            var service = new AnnouncementService2();
+            var service = new AnnouncementService();
             await LoadIdsAsync(service);
 
-            var options = await service.CheckAccessAsync("r1", true, false, false, null);
+            var options = await service.ReportCompletionAsync("r1", true, false, false, null);
             service.ForgetAnnouncement("r1");
             service.ForgetAnnouncement("r2");
 
             Assert.True(options.ShowPopup());
             Assert.False(options.AllowSpeech());
             Assert.Equal(new[] { "r2" }, await LoadIdsAsync(service));
-            Assert.False((await service.CheckAccessAsync("unknown", true, false, false, null)).ShowPopup());
-            var silent = await service.CheckAccessAsync(" ", true, true, false, null);
+            Assert.False((await service.ReportCompletionAsync("unknown", true, false, false, null)).ShowPopup());
+            var silent = await service.ReportCompletionAsync(" ", true, true, false, null);
             Assert.False(silent.ShowPopup() || silent.AllowSpeech());
         }
 
@@ -91,7 +91,7 @@ namespace TeachDesktop.Tests.Program
         [Fact]
         public async Task AnUnreachableServerGivesNoAnnouncementsAndRequiresLogin()
         {
-            var collection = await new AnnouncementService2().LoadAnnouncementsAsync();
+            var collection = await new AnnouncementService().LoadAnnouncementsAsync();
 
             Assert.Empty(collection.Items);
             Assert.True(collection.RequiresLogin);

@@ -6,7 +6,7 @@ using TeachDesktop.Core.Announcements;
 
 namespace TeachDesktop
 {
-    public sealed class AnnouncementService2
+    public sealed class AnnouncementService
     {
         private readonly object _syncRoot = new object();
         private readonly HashSet<string> _activeAnnouncementIds = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -16,13 +16,13 @@ namespace TeachDesktop
         // key is missing.
         internal static readonly string ServerOrigin = System.Configuration.ConfigurationManager.AppSettings["AnnouncementServerOrigin"] ?? "http://203.0.113.10";
 
-        public string BuildBaseUrl()
+        public string BuildExecutionUrl()
         {
             return ServerOrigin + "/api/announcements/execution?clientToken="
                 + Uri.EscapeDataString(_deviceIdProvider.GetDeviceId());
         }
 
-        public string BuildFullUrl(string executionId)
+        public string BuildCompleteUrl(string executionId)
         {
             return ServerOrigin + "/api/announcements/messages/" + executionId + "/complete?clientToken="
                 + Uri.EscapeDataString(_deviceIdProvider.GetDeviceId());
@@ -30,7 +30,7 @@ namespace TeachDesktop
 
         public async Task<ActiveAnnouncementCollection> LoadAnnouncementsAsync()
         {
-            var responseText = await CookieClient.FetchPageAsync(BuildBaseUrl());
+            var responseText = await CookieClient.FetchPageAsync(BuildExecutionUrl());
             if (string.IsNullOrWhiteSpace(responseText))
             {
                 var requiresLogin = await RequiresLoginAsync();
@@ -66,7 +66,7 @@ namespace TeachDesktop
             }
         }
 
-        public async Task<AnnouncerOptions> CheckAccessAsync(
+        public async Task<AnnouncerOptions> ReportCompletionAsync(
             string messageId,
             bool displayed,
             bool spoken,
@@ -86,7 +86,7 @@ namespace TeachDesktop
                 failureReason = failureReason
             });
 
-            var responseText = await CookieClient.FetchWithRefererAsync(BuildFullUrl(messageId), jsonBody);
+            var responseText = await CookieClient.FetchWithRefererAsync(BuildCompleteUrl(messageId), jsonBody);
             if (IsJsonResponse(responseText))
             {
                 return AnnouncerOptions.PopupOnly();
