@@ -29,7 +29,7 @@ namespace TeachDesktop
             autoHideTimer.Tick += delegate
             {
                 autoHideTimer.Stop();
-                ReturnFocusToGameWindow();
+                ReturnFocusToMainWindow();
             };
             // Closing is cancelled unless ForceClose set allowClose, so closing the window only
             // hides it and the same instance can be shown again.
@@ -44,7 +44,7 @@ namespace TeachDesktop
                 }
 
                 args.Cancel = true;
-                ReturnFocusToGameWindow();
+                ReturnFocusToMainWindow();
             };
             SizeChanged += delegate
             {
@@ -79,7 +79,7 @@ namespace TeachDesktop
         }
 
 
-        public void StartAutoHide(Nullable<int> displaySeconds)
+        public void StartAutoHide(int? displaySeconds)
         {
             // A null, zero or negative value leaves the notice up until it is closed or replaced.
             autoHideTimer.Stop();
@@ -159,11 +159,11 @@ namespace TeachDesktop
         {
             // Screen bounds are in device pixels, so they are converted to DIPs before being
             // assigned to the WPF position and size.
-            Rect device = NormalizeDrawingToDevice(System.Windows.Forms.Screen.FromPoint(GetWindowsScreenSelectionPoint()).Bounds);
-            Left = device.Left;
-            Top = device.Top;
-            Width = device.Width;
-            Height = device.Height;
+            Rect bounds = ToDeviceIndependent(System.Windows.Forms.Screen.FromPoint(GetWindowsScreenSelectionPoint()).Bounds);
+            Left = bounds.Left;
+            Top = bounds.Top;
+            Width = bounds.Width;
+            Height = bounds.Height;
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace TeachDesktop
         /// <summary>
         /// Windows Screen 使用设备像素；WPF 窗口使用 DIP，必须按当前监视器换算。
         /// </summary>
-        private Rect NormalizeDrawingToDevice(Drawing.Rectangle deviceArea)
+        private Rect ToDeviceIndependent(Drawing.Rectangle deviceArea)
         {
             PresentationSource source = PresentationSource.FromVisual(this);
             // Before the window has a presentation source there is no composition target, so the
@@ -240,7 +240,7 @@ namespace TeachDesktop
             return 1.85;
         }
 
-        private void ReturnFocusToGameWindow()
+        private void ReturnFocusToMainWindow()
         {
             // Topmost is cleared before hiding so the main window can come to the front when it is
             // activated.
@@ -248,10 +248,10 @@ namespace TeachDesktop
             Hide();
             // Focus returns only when the main window is of that type and visible. Otherwise the
             // overlay just hides.
-            RadialLauncherWindow gameWindow = System.Windows.Application.Current?.MainWindow as RadialLauncherWindow;
-            if (gameWindow != null && gameWindow.IsVisible)
+            RadialLauncherWindow mainWindow = System.Windows.Application.Current?.MainWindow as RadialLauncherWindow;
+            if (mainWindow != null && mainWindow.IsVisible)
             {
-                gameWindow.Activate();
+                mainWindow.Activate();
             }
         }
     }
