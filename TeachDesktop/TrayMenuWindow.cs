@@ -11,7 +11,7 @@ namespace TeachDesktop
 {
     public sealed partial class TrayMenuWindow : Window, System.ComponentModel.INotifyPropertyChanged
     {
-        private readonly LauncherApplication bootstrap;
+        private readonly LauncherApplication launcherApplication;
         private readonly UserAccount user;
         private readonly StartupSettings startupSettings = new StartupSettings();
         private readonly LauncherSettings launcherPreferences = new LauncherSettings();
@@ -19,9 +19,9 @@ namespace TeachDesktop
         private bool isHideLauncherOnStartupEnabled;
         private bool isClosing;
 
-        public TrayMenuWindow(LauncherApplication bootstrap)
+        public TrayMenuWindow(LauncherApplication launcherApplication)
         {
-            this.bootstrap = bootstrap;
+            this.launcherApplication = launcherApplication;
             user = new AccountService().LoadUser();
             // Both options are read before DataContext is set, so the first binding pass shows the
             // stored values.
@@ -97,12 +97,12 @@ namespace TeachDesktop
             double scale = GetDpiScale();
             Rectangle workArea = Forms.Screen.FromPoint(cursor).WorkingArea;
 
-            double l = cursor.X / scale;
-            double t = cursor.Y / scale;
-            double wl = workArea.Left / scale;
-            double wt = workArea.Top / scale;
-            double wr = workArea.Right / scale;
-            double wb = workArea.Bottom / scale;
+            double cursorX = cursor.X / scale;
+            double cursorY = cursor.Y / scale;
+            double areaLeft = workArea.Left / scale;
+            double areaTop = workArea.Top / scale;
+            double areaRight = workArea.Right / scale;
+            double areaBottom = workArea.Bottom / scale;
 
             // Show and UpdateLayout must come first: with SizeToContent, ActualWidth and
             // ActualHeight stay zero until the window has been measured.
@@ -111,31 +111,31 @@ namespace TeachDesktop
 
             // Anchors the popup's bottom-right corner at the cursor, overlapping it by 10 DIPs, so
             // the menu opens up and to the left of the tray icon.
-            Left = l - ActualWidth + 10;
-            Top = t - ActualHeight + 10;
+            Left = cursorX - ActualWidth + 10;
+            Top = cursorY - ActualHeight + 10;
 
-            if (Left < wl + 8)
+            if (Left < areaLeft + 8)
             {
-                Left = wl + 8;
+                Left = areaLeft + 8;
             }
 
             // When the popup would run above the work area, it moves to 8 DIPs below the cursor
             // rather than being pinned to the top edge.
-            if (Top < wt + 8)
+            if (Top < areaTop + 8)
             {
-                Top = t + 8;
+                Top = cursorY + 8;
             }
 
             // The right and bottom clamps run after the left and top ones, so they win when the
             // popup is larger than the work area.
-            if (Left + ActualWidth > wr - 8)
+            if (Left + ActualWidth > areaRight - 8)
             {
-                Left = wr - ActualWidth - 8;
+                Left = areaRight - ActualWidth - 8;
             }
 
-            if (Top + ActualHeight > wb - 8)
+            if (Top + ActualHeight > areaBottom - 8)
             {
-                Top = wb - ActualHeight - 8;
+                Top = areaBottom - ActualHeight - 8;
             }
 
             AppLog.Info($"拨客设置窗口已经打开。Left：{Left}，Top：{Top}，Width：{ActualWidth}，Height：{ActualHeight}");
@@ -154,22 +154,22 @@ namespace TeachDesktop
         /// The menu closes before the action runs, so any window the action opens is not covered by
         /// this topmost popup.
         /// </summary>
-        private void OnFirstMenuButtonClick(object sender, RoutedEventArgs e)
+        private void OnOpenLauncherClick(object sender, RoutedEventArgs e)
         {
             CloseMenu();
-            bootstrap.ShowLauncher();
+            launcherApplication.ShowLauncher();
         }
 
-        private void OnSecondMenuButtonClick(object sender, RoutedEventArgs e)
+        private void OnAccountClick(object sender, RoutedEventArgs e)
         {
             CloseMenu();
-            bootstrap.OpenAccount();
+            launcherApplication.OpenAccount();
         }
 
-        private void OnThirdMenuButtonClick(object sender, RoutedEventArgs e)
+        private void OnSettingsClick(object sender, RoutedEventArgs e)
         {
             CloseMenu();
-            bootstrap.OpenSettings();
+            launcherApplication.OpenSettings();
         }
 
         private void OnStartupOptionChanged(object sender, RoutedEventArgs e)
@@ -208,10 +208,10 @@ namespace TeachDesktop
             }
         }
 
-        private void OnBottomMenuButtonClick(object sender, RoutedEventArgs e)
+        private void OnExitClick(object sender, RoutedEventArgs e)
         {
             CloseMenu();
-            bootstrap.Exit();
+            launcherApplication.Exit();
         }
 
         /// <summary>
