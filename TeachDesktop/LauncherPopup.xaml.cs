@@ -35,7 +35,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
         isHideLauncherOnStartupEnabled = launcherSettings.LoadHideOnStartup();
         InitializeComponent();
         this.DataContext = this;
-        this.Deactivated += new System.EventHandler(OnDeactivated);
+        this.Deactivated += OnDeactivated;
     }
 
     public System.Windows.Media.Imaging.BitmapSource HeaderIcon
@@ -144,8 +144,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
         {
             // The scale is relative to 96 DPI, where 1 unit equals 1 pixel. It is read from the
             // primary screen's desktop context.
-            var scale = graphics.DpiX / 96d;
-            return scale;
+            return graphics.DpiX / 96d;
         }
     }
 
@@ -272,7 +271,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
         isClosing = true;
         // The handler is removed and isClosing is set before Close, so the deactivation that
         // closing causes does not start a second close.
-        this.Deactivated -= new System.EventHandler(OnDeactivated);
+        this.Deactivated -= OnDeactivated;
         Close();
     }
 
@@ -284,12 +283,7 @@ public sealed partial class LauncherPopup: System.Windows.Window, System.Compone
             // PointFromScreen takes device pixels, so the raw cursor position is passed unscaled.
             // The result is in window units that can be compared with ActualWidth.
             var point = this.PointFromScreen(new System.Windows.Point(cursor.X, cursor.Y));
-            bool inside = false;
-            inside = point.X >= 0;
-            inside = inside && point.Y >= 0;
-            inside = inside && point.X <= this.ActualWidth;
-            inside = inside && point.Y <= this.ActualHeight;
-            return inside;
+            return point.X >= 0 && point.Y >= 0 && point.X <= this.ActualWidth && point.Y <= this.ActualHeight;
         }
         catch (System.Exception ex)
         {

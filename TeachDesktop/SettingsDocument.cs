@@ -45,7 +45,7 @@ namespace TeachDesktop
             System.Collections.Generic.List<TeachDesktop.Core.Shortcuts.ShortcutDefinition> list = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(src, selector));
             // A blank or whitespace origin is replaced by the default origin, so the settings
             // always carry a non-empty origin.
-            return new global::TeachDesktop.Core.Settings.DesktopSettings((string.IsNullOrWhiteSpace(PlatformOrigin) ? StringResolver.Resolve(1352425075) : PlatformOrigin), (System.Collections.Generic.IReadOnlyList<TeachDesktop.Core.Shortcuts.ShortcutDefinition>)list, this.AnnouncerEnabled);
+            return new global::TeachDesktop.Core.Settings.DesktopSettings((string.IsNullOrWhiteSpace(PlatformOrigin) ? StringResolver.Resolve(1352425075) : PlatformOrigin), list, this.AnnouncerEnabled);
         }
 
         /// <summary>

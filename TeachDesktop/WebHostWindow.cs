@@ -185,9 +185,9 @@ namespace TeachDesktop
             defaultHeight = System.Math.Max(System.Math.Min(640.0, area.Height), defaultHeight);
             defaultWidth = System.Math.Min(defaultWidth, area.Width);
             defaultHeight = System.Math.Min(defaultHeight, area.Height);
-            double left2 = area.Left + (area.Width - defaultWidth) / 2.0;
-            double top2 = area.Top + (area.Height - defaultHeight) / 2.0;
-            return new WindowPlacement(left2, top2, defaultWidth, defaultHeight);
+            double defaultLeft = area.Left + (area.Width - defaultWidth) / 2.0;
+            double defaultTop = area.Top + (area.Height - defaultHeight) / 2.0;
+            return new WindowPlacement(defaultLeft, defaultTop, defaultWidth, defaultHeight);
         }
 
         private ScreenWorkArea ToDeviceIndependent(ScreenWorkArea area)
