@@ -73,7 +73,7 @@ namespace TeachDesktop
                 AnnouncerEnabled = settings.AnnouncerEnabled
             };
             System.Collections.Generic.IReadOnlyList<TeachDesktop.Core.Shortcuts.ShortcutDefinition> shortcuts = settings.Shortcuts;
-            System.Func<TeachDesktop.Core.Shortcuts.ShortcutDefinition, ShortcutRecord> selector2 = (TeachDesktop.Core.Shortcuts.ShortcutDefinition definition) => new ShortcutRecord
+            System.Func<TeachDesktop.Core.Shortcuts.ShortcutDefinition, ShortcutRecord> selector = (TeachDesktop.Core.Shortcuts.ShortcutDefinition definition) => new ShortcutRecord
             {
                 Label = definition.Label,
                 Kind = ((definition.Kind == TeachDesktop.Core.Shortcuts.ShortcutKind.Web) ? StringResolver.Resolve(1352431848) : StringResolver.Resolve(1352431780)),
@@ -84,7 +84,7 @@ namespace TeachDesktop
                 IsVisible = definition.IsVisible,
                 SortOrder = definition.SortOrder
             };
-            document.Shortcuts = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(shortcuts, selector2));
+            document.Shortcuts = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(shortcuts, selector));
             return document;
         }
     }
